@@ -154,7 +154,6 @@ namespace RLmethod
         }
 
 
-        public enum TransactionType { OpenCloseTransaction, TopTransaction }
         public static RLsettings.RLProperties GetRLProperties_OCTRX(ObjectId btrecId)
         {
             RLsettings.RLProperties rlProperties = new RLsettings.RLProperties();

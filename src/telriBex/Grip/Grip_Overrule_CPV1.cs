@@ -8,7 +8,6 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Colors;
 using Color = Autodesk.AutoCAD.Colors.Color;
 using Exception = System.Exception;
-using defPoints;
 using telriBex;
 using GripCommands;
 using RLmethod;
