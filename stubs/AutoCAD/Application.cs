@@ -102,7 +102,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
         private readonly List<Document> documents = new List<Document>();
 
         public Document MdiActiveDocument { get; private set; }
-        public int Count => documents.Count;
 
         public event DocumentCollectionEventHandler DocumentCreated;
         public event DocumentCollectionEventHandler DocumentToBeDestroyed;
@@ -155,9 +154,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public static void AddObjectContextMenuExtension(RXClass runtimeClass, ContextMenuExtension extension) =>
             menus.Add(new KeyValuePair<RXClass, ContextMenuExtension>(runtimeClass, extension));
 
-        public static void RemoveObjectContextMenuExtension(RXClass runtimeClass, ContextMenuExtension extension) =>
-            menus.RemoveAll(p => p.Key == runtimeClass && p.Value == extension);
-
         /// <summary>Stand-in only: the object context menus added for a class.</summary>
         public static IEnumerable<ContextMenuExtension> GetObjectContextMenus(RXClass runtimeClass) =>
             menus.Where(p => p.Key == runtimeClass).Select(p => p.Value).ToList();
@@ -191,7 +187,6 @@ namespace Autodesk.AutoCAD.Windows
 
     public class ContextMenuExtension
     {
-        public string Title { get; set; }
         public MenuItemCollection MenuItems { get; } = new MenuItemCollection();
         public event EventHandler Popup;
         /// <summary>Stand-in only: the menu is about to be shown.</summary>

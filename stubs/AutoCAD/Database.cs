@@ -28,12 +28,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Database Database => Target?.Database;
         public long Handle => Target?.Handle ?? 0;
         public RXClass ObjectClass => Target == null ? null : RXObject.GetClass(Target.GetType());
-        public DBObject GetObject(OpenMode mode) => GetObject(mode, false);
-        public DBObject GetObject(OpenMode mode, bool openErased)
+        public DBObject GetObject(OpenMode mode)
         {
             Transaction top = Database?.TransactionManager.TopTransaction;
             if (top == null) throw new Runtime.Exception(ErrorStatus.NoActiveTransactions);
-            return top.GetObject(this, mode, openErased);
+            return top.GetObject(this, mode);
         }
         public bool Equals(ObjectId other) => ReferenceEquals(Target, other.Target);
         public override bool Equals(object obj) => obj is ObjectId id && Equals(id);
@@ -51,7 +50,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public int Count => ids.Count;
         public ObjectId this[int index] => ids[index];
         public int Add(ObjectId id) { ids.Add(id); return ids.Count - 1; }
-        public bool Contains(ObjectId id) => ids.Contains(id);
         public IEnumerator<ObjectId> GetEnumerator() => ids.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -73,7 +71,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsErased => erased;
         public bool IsEffectivelyErased => erased || (OwnerId.Target != null && OwnerId.Target.IsEffectivelyErased);
         public bool IsNewObject => Database == null;
-        public bool IsWriteEnabled => true;
 
         protected internal void Modify() { Database?.RecordChange(this); }
 
@@ -213,8 +210,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal Transaction(TransactionManager manager) { Manager = manager; }
 
-        public TransactionManager TransactionManager => Manager;
-
         public virtual DBObject GetObject(ObjectId id, OpenMode mode) => GetObject(id, mode, false, false);
         public virtual DBObject GetObject(ObjectId id, OpenMode mode, bool openErased) => GetObject(id, mode, openErased, false);
         public virtual DBObject GetObject(ObjectId id, OpenMode mode, bool openErased, bool forceOpenOnLockedLayer)
@@ -273,8 +268,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         private Transaction Start(Transaction tr) { active.Add(tr); return tr; }
 
-        public int NumberOfActiveTransactions => active.Count(t => !(t is OpenCloseTransaction));
-
         public Transaction TopTransaction
         {
             get
@@ -303,19 +296,16 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
     }
 
-    public sealed class IdMapping : DisposableWrapper, IEnumerable<KeyValuePair<ObjectId, ObjectId>>
+    public sealed class IdMapping : DisposableWrapper
     {
         private readonly Dictionary<ObjectId, ObjectId> pairs = new Dictionary<ObjectId, ObjectId>();
         internal void Add(ObjectId key, ObjectId value) { pairs[key] = value; }
         public ObjectId this[ObjectId key] => pairs[key];
-        public IEnumerator<KeyValuePair<ObjectId, ObjectId>> GetEnumerator() => pairs.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public struct TypedValue
     {
         public TypedValue(int typeCode, object value) { TypeCode = (short)typeCode; Value = value; }
-        public TypedValue(int typeCode) : this(typeCode, null) { }
         public short TypeCode { get; }
         public object Value { get; }
         public override string ToString() => "(" + TypeCode + "," + Convert.ToString(Value, CultureInfo.InvariantCulture) + ")";
@@ -359,11 +349,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private int Find(string key) =>
             entries.FindIndex(e => string.Equals(e.Key, key, StringComparison.OrdinalIgnoreCase) && !e.Value.IsErased);
 
-        public int Count => entries.Count(e => !e.Value.IsErased);
-
         public bool Contains(string key) => Find(key) >= 0;
-
-        public bool Contains(ObjectId id) => entries.Any(e => e.Value == id && !id.IsErased);
 
         public ObjectId GetAt(string key)
         {

@@ -21,10 +21,9 @@ namespace Autodesk.AutoCAD.EditorInput
 
     public sealed class InputPointContext
     {
-        internal InputPointContext(Point3d point) { RawPoint = ComputedPoint = point; }
+        internal InputPointContext(Point3d point) { RawPoint = point; }
         public PointInputHistoryBits History => PointInputHistoryBits.Gravity | PointInputHistoryBits.PickAperture;
         public Point3d RawPoint { get; }
-        public Point3d ComputedPoint { get; }
     }
 
     public class PointMonitorEventArgs : EventArgs
@@ -85,7 +84,6 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         internal PromptResult(PromptStatus status) { Status = status; }
         public PromptStatus Status { get; }
-        public string StringResult { get; internal set; } = "";
     }
 
     public class PromptPointResult : PromptResult
@@ -122,7 +120,6 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         private readonly ObjectId[] ids;
         internal SelectionSet(IEnumerable<ObjectId> ids) { this.ids = ids.ToArray(); }
-        public int Count => ids.Length;
         public ObjectId[] GetObjectIds() => (ObjectId[])ids.Clone();
     }
 
@@ -149,7 +146,6 @@ namespace Autodesk.AutoCAD.EditorInput
 
         public void TurnForcedPickOn() { }
         public void UpdateScreen() { }
-        public void Regen() { }
 
         public void WriteMessage(string message, params object[] parameter) =>
             Session.Out.Write(parameter == null || parameter.Length == 0 ? message : string.Format(CultureInfo.InvariantCulture, message, parameter));
@@ -227,8 +223,6 @@ namespace Autodesk.AutoCAD.EditorInput
             return best;
         }
 
-        public PromptEntityResult GetEntity(string message) => GetEntity(new PromptEntityOptions(message));
-
         public PromptEntityResult GetEntity(PromptEntityOptions options)
         {
             while (true)
@@ -296,6 +290,5 @@ namespace Autodesk.AutoCAD.EditorInput
             document.OnImpliedSelectionChanged();
         }
 
-        public void SetImpliedSelection(SelectionSet selectionSet) => SetImpliedSelection(selectionSet?.GetObjectIds() ?? new ObjectId[0]);
     }
 }

@@ -25,8 +25,6 @@ namespace Autodesk.AutoCAD.Colors
         public static Color FromColorIndex(ColorMethod method, short index) =>
             new Color(method == ColorMethod.ByLayer ? (short)256 : method == ColorMethod.ByBlock ? (short)0 : index);
         public short ColorIndex { get; }
-        public ColorMethod ColorMethod => ColorIndex == 256 ? ColorMethod.ByLayer : ColorIndex == 0 ? ColorMethod.ByBlock : ColorMethod.ByAci;
-        public override string ToString() => ColorIndex == 256 ? "BYLAYER" : ColorIndex == 0 ? "BYBLOCK" : ColorIndex.ToString();
     }
 }
 
@@ -40,16 +38,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public struct SubentityId
     {
-        public SubentityId(SubentityType type, IntPtr index) { Type = type; IndexPtr = index; }
-        public SubentityType Type { get; }
-        public IntPtr IndexPtr { get; }
+        public SubentityId(SubentityType type, IntPtr index) { }
     }
 
+    /// <summary>A path to a nested entity, only highlighted (there is no display to highlight it on).</summary>
     public struct FullSubentityPath
     {
-        public FullSubentityPath(ObjectId[] objectIds, SubentityId subentId) { ObjectIds = objectIds; SubentId = subentId; }
-        public ObjectId[] ObjectIds { get; }
-        public SubentityId SubentId { get; }
+        public FullSubentityPath(ObjectId[] objectIds, SubentityId subentId) { }
     }
 
     public struct Extents3d
@@ -57,7 +52,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Extents3d(Point3d min, Point3d max) { MinPoint = min; MaxPoint = max; }
         public Point3d MinPoint { get; }
         public Point3d MaxPoint { get; }
-        public override string ToString() => "(" + MinPoint + "," + MaxPoint + ")";
     }
 
     public abstract class Entity : DBObject
@@ -85,11 +79,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool Visible { get => visible; set => Set(ref visible, value); }
         public ObjectId BlockId => OwnerId;
         public string BlockName => (OwnerId.Target as BlockTableRecord)?.Name ?? "";
-        public bool IsHighlighted { get; private set; }
-
-        public void Highlight() { IsHighlighted = true; }
-        public void Highlight(FullSubentityPath path, bool highlightAll) { IsHighlighted = true; }
-        public void Unhighlight() { IsHighlighted = false; }
+        /// <summary>Highlighting is a display effect; the stand-in has no display.</summary>
+        public void Highlight() { }
+        public void Highlight(FullSubentityPath path, bool highlightAll) { }
+        public void Unhighlight() { }
 
         /// <summary>Called when the entity is appended to a block.</summary>
         internal virtual void OnAppended() { }
@@ -163,7 +156,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Line(Point3d start, Point3d end) { this.start = start; this.end = end; }
         public Point3d StartPoint { get => start; set => Set(ref start, value); }
         public Point3d EndPoint { get => end; set => Set(ref end, value); }
-        public double Length => start.DistanceTo(end);
         protected internal override void DefaultTransformBy(Matrix3d m) { Modify(); start = start.TransformBy(m); end = end.TransformBy(m); }
         protected internal override bool SubWorldDraw(WorldDraw wd) => wd.Geometry.WorldLine(start, end);
         protected internal override IEnumerable<Point3d> DefaultGripPoints() => new[] { start, end };
@@ -180,7 +172,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
         public void SetPointAt(int index, Point2d point) { Modify(); vertices[index] = point; }
         public Point2d GetPoint2dAt(int index) => vertices[index];
-        public Point3d GetPoint3dAt(int index) => new Point3d(vertices[index].X, vertices[index].Y, 0);
         protected internal override void DefaultTransformBy(Matrix3d m)
         {
             Modify();
@@ -220,23 +211,19 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private string contents = "";
         private Point3d location;
-        private double textHeight = 2.5, lineSpacingFactor = 1.0, backgroundScaleFactor = 1.5, width;
+        private double textHeight = 2.5, lineSpacingFactor = 1.0, backgroundScaleFactor = 1.5;
         private AttachmentPoint attachment = AttachmentPoint.TopLeft;
         private Vector3d direction = Vector3d.XAxis, normal = Vector3d.ZAxis;
         private ObjectId textStyleId;
         private bool backgroundFill;
 
         public string Contents { get => contents; set => Set(ref contents, value ?? ""); }
-        public string Text => string.Join("\r\n", TextEstimate.PlainLines(contents));
         public Point3d Location { get => location; set => Set(ref location, value); }
         public double TextHeight { get => textHeight; set => Set(ref textHeight, value); }
-        public double Height => EstimatedSize().Y;
-        public double Width { get => width; set => Set(ref width, value); }
         public double LineSpacingFactor { get => lineSpacingFactor; set => Set(ref lineSpacingFactor, value); }
         public AttachmentPoint Attachment { get => attachment; set => Set(ref attachment, value); }
         public Vector3d Direction { get => direction; set => Set(ref direction, value.GetNormal()); }
         public Vector3d Normal { get => normal; set => Set(ref normal, value.GetNormal()); }
-        public double Rotation => Math.Atan2(direction.Y, direction.X);
         public ObjectId TextStyleId { get => textStyleId; set => Set(ref textStyleId, value); }
         public string TextStyleName => (textStyleId.Target as TextStyleTableRecord)?.Name ?? "Standard";
         public bool BackgroundFill { get => backgroundFill; set => Set(ref backgroundFill, value); }
@@ -320,14 +307,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class AttributeDefinition : DBText
     {
-        private string tag = "", prompt = "";
-        public AttributeDefinition() { }
+        private string tag = "";
         public AttributeDefinition(Point3d position, string text, string tag, string prompt, ObjectId style)
         {
-            Position = position; TextString = text; this.tag = tag; this.prompt = prompt; TextStyleId = style;
+            Position = position; TextString = text; this.tag = tag; TextStyleId = style;
         }
         public string Tag { get => tag; set => Set(ref tag, value); }
-        public string Prompt { get => prompt; set => Set(ref prompt, value); }
         /// <summary>A definition is not drawn inside a block reference: its attribute references are.</summary>
         protected internal override bool SubWorldDraw(WorldDraw wd) => OwnerId.Target is BlockTableRecord b && !b.IsLayout || base.SubWorldDraw(wd);
     }

@@ -10,10 +10,7 @@ namespace Autodesk.AutoCAD.Geometry
         public Point2d(double x, double y) { X = x; Y = y; }
         public double X { get; }
         public double Y { get; }
-        public static Point2d Origin => new Point2d(0, 0);
         public Vector2d GetVectorTo(Point2d p) => new Vector2d(p.X - X, p.Y - Y);
-        public double GetDistanceTo(Point2d p) => GetVectorTo(p).Length;
-        public static Point2d operator +(Point2d p, Vector2d v) => new Point2d(p.X + v.X, p.Y + v.Y);
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:0.####},{1:0.####})", X, Y);
     }
 
@@ -22,7 +19,6 @@ namespace Autodesk.AutoCAD.Geometry
         public Vector2d(double x, double y) { X = x; Y = y; }
         public double X { get; }
         public double Y { get; }
-        public double Length => Math.Sqrt(X * X + Y * Y);
         /// <summary>Angle from the X axis, 0 to 2 pi.</summary>
         public double Angle { get { double a = Math.Atan2(Y, X); return a < 0 ? a + 2 * Math.PI : a; } }
     }
@@ -36,7 +32,6 @@ namespace Autodesk.AutoCAD.Geometry
         public static Point3d Origin => new Point3d(0, 0, 0);
         public Point3d TransformBy(Matrix3d m) => m.Apply(this);
         public Vector3d GetVectorTo(Point3d p) => new Vector3d(p.X - X, p.Y - Y, p.Z - Z);
-        public double DistanceTo(Point3d p) => GetVectorTo(p).Length;
         public Point2d Convert2d() => new Point2d(X, Y);
         public static Point3d operator +(Point3d p, Vector3d v) => new Point3d(p.X + v.X, p.Y + v.Y, p.Z + v.Z);
         public static Point3d operator -(Point3d p, Vector3d v) => new Point3d(p.X - v.X, p.Y - v.Y, p.Z - v.Z);
@@ -59,7 +54,6 @@ namespace Autodesk.AutoCAD.Geometry
         public static Vector3d ZAxis => new Vector3d(0, 0, 1);
         public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
         public Vector3d GetNormal() { double l = Length; return l == 0 ? this : this / l; }
-        public double DotProduct(Vector3d v) => X * v.X + Y * v.Y + Z * v.Z;
         public Vector3d CrossProduct(Vector3d v) => new Vector3d(Y * v.Z - Z * v.Y, Z * v.X - X * v.Z, X * v.Y - Y * v.X);
         public Vector3d TransformBy(Matrix3d m) => m.Apply(this);
         public static Vector3d operator +(Vector3d a, Vector3d b) => new Vector3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
@@ -103,8 +97,6 @@ namespace Autodesk.AutoCAD.Geometry
         private double[] M => m ?? IdentityValues();
 
         private static double[] IdentityValues() => new double[] { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 };
-
-        public double this[int row, int column] => M[row * 4 + column];
 
         public static Matrix3d Identity => new Matrix3d(IdentityValues());
 
@@ -162,9 +154,6 @@ namespace Autodesk.AutoCAD.Geometry
                         r[i * 4 + j] += x[i * 4 + k] * y[k * 4 + j];
             return new Matrix3d(r);
         }
-
-        public Matrix3d PreMultiplyBy(Matrix3d left) => left * this;
-        public Matrix3d PostMultiplyBy(Matrix3d right) => this * right;
 
         internal Point3d Apply(Point3d p)
         {

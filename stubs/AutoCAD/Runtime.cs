@@ -6,12 +6,11 @@ using System.Collections.Generic;
 namespace Autodesk.AutoCAD.Runtime
 {
     [Flags]
-    public enum CommandFlags { Modal = 0, Transparent = 1, UsePickSet = 2, Redraw = 4, Session = 0x200000 }
+    public enum CommandFlags { Modal = 0, UsePickSet = 2, Redraw = 4 }
 
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
     public sealed class CommandMethodAttribute : Attribute
     {
-        public CommandMethodAttribute(string globalName) : this(null, globalName, CommandFlags.Modal) { }
         public CommandMethodAttribute(string groupName, string globalName, CommandFlags flags)
         {
             GroupName = groupName; GlobalName = globalName; Flags = flags;
@@ -34,7 +33,7 @@ namespace Autodesk.AutoCAD.Runtime
         public Type Type { get; }
     }
 
-    public enum ErrorStatus { OK = 0, NullObjectId, WasErased, NotTopTransaction, NoActiveTransactions, NoTransactionRunning, KeyNotFound, DuplicateKey, InvalidInput, NullExtents }
+    public enum ErrorStatus { NullObjectId = 1, WasErased, NotTopTransaction, NoActiveTransactions, NoTransactionRunning, KeyNotFound, DuplicateKey, NullExtents }
 
     public class Exception : System.Exception
     {
@@ -60,7 +59,6 @@ namespace Autodesk.AutoCAD.Runtime
         private static readonly Dictionary<Type, RXClass> classes = new Dictionary<Type, RXClass>();
         private RXClass(Type type) { Type = type; }
         public Type Type { get; }
-        public string Name => "AcDb" + Type.Name;
         internal static RXClass Of(Type type)
         {
             if (!classes.TryGetValue(type, out RXClass c)) classes[type] = c = new RXClass(type);

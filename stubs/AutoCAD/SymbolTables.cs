@@ -25,8 +25,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public bool Has(string key) => key != null && !Find(key).IsNull;
 
-        public bool Has(ObjectId id) => records.Contains(id) && !id.IsErased;
-
         public ObjectId this[string key]
         {
             get
@@ -79,7 +77,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsLayout => Name.StartsWith("*Model_Space", StringComparison.OrdinalIgnoreCase) || Name.StartsWith("*Paper_Space", StringComparison.OrdinalIgnoreCase);
         public bool IsAnonymous => Name.StartsWith("*");
         public bool IsFromExternalReference => false;
-        public bool HasAttributeDefinitions => this.Any(id => id.Target is AttributeDefinition);
 
         public ObjectId AppendEntity(Entity entity)
         {

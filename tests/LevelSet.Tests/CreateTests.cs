@@ -12,9 +12,10 @@ namespace LevelSet.Tests
         [Fact]
         public void RlCreatesOneLevelSetWithTwoLevels()
         {
-            var d = new Drawing(Drawing.TwoLevels);
-            BlockReference levelSet = Assert.Single(d.LevelSets);
-            Assert.Equal(0.0, levelSet.Position.X);
+            var d = new Drawing("RLCREATE" + Drawing.TwoLevels.Substring("RL".Length));
+            BlockReference levelSet = Assert.Single(d.ModelSpace<BlockReference>());
+            Assert.StartsWith("*U", levelSet.Name);
+            Assert.Equal(Autodesk.AutoCAD.Geometry.Point3d.Origin, levelSet.Position);
             Assert.True(d.Open<DBDictionary>(d.Open<BlockTableRecord>(levelSet.BlockTableRecord).ExtensionDictionary).Contains("MIBEVO-RL2"));
             Assert.Equal(new[] { "\\A0;RL 3.000", "\\A0;RL -1.500" }, d.Contents<MText>(levelSet).Select(t => t.Contents));
             Assert.Equal(new[] { 3.0, -1.5 }, d.Contents<Line>(levelSet).Select(l => l.EndPoint.Y));
@@ -31,13 +32,14 @@ namespace LevelSet.Tests
                 var dialog = (RLPropertiesWindow)form;
                 dialog.tboxPrefix.Text = "H=";
                 dialog.cBoxPrecision.SelectedIndex = 1;
+                dialog.cBoxUnitFormat.SelectedIndex = 0;
                 dialog.cBoxTextColor.SelectedIndex = 4;
                 dialog.rBtnSymbolDefault.Checked = true;
                 PressOk(dialog);
             });
             BlockReference levelSet = Assert.Single(d.LevelSets);
             MText text = Assert.Single(d.Contents<MText>(levelSet));
-            Assert.Equal(new object[] { "\\A0;H=3.0", 3 }, new object[] { text.Contents, text.ColorIndex });
+            Assert.Equal(new object[] { "\\A0;H=3.0E+00", 3 }, new object[] { text.Contents, text.ColorIndex });
             Assert.True(Assert.Single(d.Contents<BlockReference>(levelSet)).Visible);
             using (d.Database.TransactionManager.StartTransaction())
                 Assert.Equal("H=", RLmethod.RL.GetRLPropertiesFromTemplate("_DWG").TextPreffix);
