@@ -131,8 +131,8 @@ namespace Autodesk.AutoCAD.GraphicsInterface
         /// <summary>A text at its insertion point, with its estimated box (4 corners, in the current coordinates).</summary>
         internal void Text(string text, Point3d position, Vector3d direction, double height, Point3d[] box)
         {
-            Add("text", position).Text = text;
-            Primitive p = Primitives[Primitives.Count - 1];
+            Primitive p = Add("text", position);
+            p.Text = text;
             p.Size = height * direction.GetNormal().TransformBy(Current).Length;
             p.Direction = direction.TransformBy(Current).GetNormal();
             p.Box = box.Select(q => q.TransformBy(Current)).ToArray();
