@@ -44,8 +44,7 @@ namespace Autodesk.AutoCAD.Runtime
     /// <summary>Base of every wrapped object. Dispose is harmless: the object stays usable, as the plug-in expects.</summary>
     public class DisposableWrapper : IDisposable
     {
-        public bool IsDisposed { get; private set; }
-        public void Dispose() { IsDisposed = true; DisposeCore(); }
+        public void Dispose() => DisposeCore();
         protected virtual void DisposeCore() { }
     }
 
