@@ -198,7 +198,6 @@ namespace RLmethod
 				throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.NoActiveTransactions);
 			} else {
 				try {
-					using (tr)
 					{
 						btrec = tr.GetObject(bref.BlockTableRecord, OpenMode.ForRead) as BlockTableRecord;
 						res = IsRL(btrec);
@@ -225,7 +224,6 @@ namespace RLmethod
 				throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.NoActiveTransactions);
 			} else {
 				try {
-					using (tr)
 					{
 						btrec = tr.GetObject(btrecId, OpenMode.ForRead) as BlockTableRecord;
 						res = IsRL(btrec);
@@ -253,7 +251,6 @@ namespace RLmethod
 				throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.NoActiveTransactions);
 			} else {
 				try {
-					using (tr)
 					{
 						if (btrec.ExtensionDictionary != ObjectId.Null) {
 							extdict = tr.GetObject(btrec.ExtensionDictionary, OpenMode.ForRead, false) as
@@ -370,7 +367,7 @@ namespace RLmethod
 				throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.NoActiveTransactions);
 			} else {
 				try {
-					using (tr) {
+					{
 						objIds = per.GetContainers();
 						if (objIds.Length == 2) {
 							obj = tr.GetObject(objIds[0], OpenMode.ForRead);
@@ -483,7 +480,7 @@ namespace RLmethod
 				throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.NoActiveTransactions);
 			} else {
 				rlUnitComponents = null;
-				using (tr) {
+				{
 					btrec = tr.GetObject(bref.BlockTableRecord, OpenMode.ForRead) as BlockTableRecord;
 
 					rlLine = null;
@@ -542,7 +539,7 @@ namespace RLmethod
 				throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.NoActiveTransactions);
 			} else {
 				try {
-					using (tr) {
+					{
 						ent = tr.GetObject(bref.Id, OpenMode.ForWrite) as Entity;
 						bref.Position = bref.Position;
 					}

@@ -23,7 +23,6 @@ namespace RLmethod
 
             try
             {
-                using (_trans)
                 {
                     BlockTableRecord bTbrecord = (BlockTableRecord)_trans.GetObject(bref.BlockTableRecord, OpenMode.ForRead);
                     Line existLine = null;
@@ -67,7 +66,6 @@ namespace RLmethod
 
             try
             {
-                using (_trans)
                 {
                     BlockTable bt = (BlockTable)_trans.GetObject(_db.BlockTableId, OpenMode.ForWrite);
                     BlockTableRecord symbolRecord = null;
@@ -314,7 +312,6 @@ namespace RLmethod
             BlockReference existBref = null;
             Polyline existLeader = null;
 
-            using (_trans)
             {
 
                 BlockTableRecord bTbrecord = (BlockTableRecord)_trans.GetObject(bref.BlockTableRecord, OpenMode.ForRead);
@@ -435,7 +432,6 @@ namespace RLmethod
 
             try
             {
-                using (_trans)
                 {
                     Point3d oldBasePoint = bref.Position;
 

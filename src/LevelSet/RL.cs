@@ -38,7 +38,6 @@ namespace RLmethod
             bool BTRDeepClone = false;
             try
             {
-                using (tr)
                 {
                     BlockTable bt = (BlockTable)tr.GetObject(db.BlockTableId, OpenMode.ForWrite);
                     BlockTableRecord btr = (BlockTableRecord)tr.GetObject(blockRef.BlockTableRecord, OpenMode.ForRead);
@@ -92,7 +91,6 @@ namespace RLmethod
 
             try
             {
-                using (tr)
                 {
                     BlockTable symbolTable = (BlockTable)tr.GetObject(db.BlockTableId, OpenMode.ForWrite);
 
@@ -493,7 +491,6 @@ namespace RLmethod
             }
 
 
-            using (tr)
             {
                 DBDictionary nod = (DBDictionary)tr.GetObject(db.NamedObjectsDictionaryId, OpenMode.ForWrite);
                 DBDictionary lsettings;

@@ -43,7 +43,6 @@ namespace RLmethod
                 BlockReference bsymbol = null;
                 Polyline bleader = null;
 
-                using (tr)
                 {
                     BlockTableRecord btr = (BlockTableRecord)tr.GetObject(bref.BlockTableRecord, OpenMode.ForRead);
                     foreach (ObjectId objId in btr)
@@ -225,7 +224,6 @@ namespace RLmethod
 
             try
             {
-                using (tr)
                 {
                     BlockTableRecord btr = (BlockTableRecord)tr.GetObject(bref.BlockTableRecord, OpenMode.ForRead);
                     foreach (ObjectId objId in btr)
@@ -360,7 +358,6 @@ namespace RLmethod
 
             try
             {
-                using (tr)
                 {
                     BlockTableRecord btr = (BlockTableRecord)tr.GetObject(bref.BlockTableRecord, OpenMode.ForRead);
                     foreach (ObjectId objId in btr)
@@ -418,7 +415,6 @@ namespace RLmethod
 
             try
             {
-                using (tr)
                 {
                     BlockTableRecord btr = (BlockTableRecord)tr.GetObject(bref.BlockTableRecord, OpenMode.ForRead);
                     foreach (ObjectId objId in btr)
@@ -477,7 +473,6 @@ namespace RLmethod
 
             try
             {
-                using (tr)
                 {
                     BlockTableRecord btr = (BlockTableRecord)tr.GetObject(bref.BlockTableRecord, OpenMode.ForRead);
                     foreach (ObjectId objId in btr)
@@ -547,7 +542,6 @@ namespace RLmethod
 
             try
             {
-                using (tr)
                 {
                     BlockTableRecord btr = (BlockTableRecord)tr.GetObject(bref.BlockTableRecord, OpenMode.ForRead);
                     foreach (ObjectId objId in btr)
@@ -606,7 +600,6 @@ namespace RLmethod
 
             try
             {
-                using (tr)
                 {
                     BlockTableRecord btr = (BlockTableRecord)tr.GetObject(bref.BlockTableRecord, OpenMode.ForRead);
                     foreach (ObjectId objId in btr)

@@ -21,7 +21,6 @@ public class RL_SettingsPreview
             throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.NoActiveTransactions);
         }
 
-        using (Transaction bt = trans)
         {
             BlockTableRecord btrec = CreateEmptyBTR(trans);
             AddLevelSample(trans,btrec, rlProperties);
@@ -211,7 +210,6 @@ public class RL_SettingsPreview
             throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.NoActiveTransactions);
         }
 
-        using (Transaction bt = trans)
         {
             BlockTable blockTable = (BlockTable)trans.GetObject(db.BlockTableId, OpenMode.ForWrite);
             if (blockTable.Has("$RLPREVIEW$"))

@@ -200,10 +200,6 @@ namespace RLmethod
             {
                 return null;
             }
-            finally
-            {
-                if(tr!=null) tr.Dispose();
-            }
             
             return rlUnit;
         }
@@ -272,10 +268,6 @@ namespace RLmethod
             catch
             {
             }
-            finally
-            {
-                if(tr!=null) tr.Dispose();
-            }
 
         }
         
@@ -299,7 +291,6 @@ namespace RLmethod
                 BlockReference rlSymbol = null;
                 Polyline rlLeader = null;
                 
-                try
                 {
                     BlockTableRecord blkRec = tr.GetObject(bref.BlockTableRecord, OpenMode.ForRead) as BlockTableRecord;
                     foreach(ObjectId id in blkRec)
@@ -385,10 +376,6 @@ namespace RLmethod
                     rlUnitOverride.IsTextYPositionOverride = false;
 
                     RL.WrightXRecordRLUnit(rlSymbol, rlUnitOverride);
-                }
-                finally
-                {
-                    if(tr!=null) tr.Dispose();
                 }
                 rlLine.Dispose();
                 rlText.Dispose();

@@ -33,7 +33,6 @@ namespace RLmethod
                  Autodesk.AutoCAD.ApplicationServices.Application.ShowAlertDialog("No transaction  GetRLPropertiesFromTemplate");
                  throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.NoActiveTransactions);
             }
-            using (trans)
             {
                 DBDictionary namedObjectsDict = (DBDictionary)trans.GetObject(db.NamedObjectsDictionaryId, OpenMode.ForRead);
                 DBDictionary LevelSetTemplatesDict = new DBDictionary();
@@ -277,7 +276,6 @@ namespace RLmethod
                 Autodesk.AutoCAD.ApplicationServices.Application.ShowAlertDialog("No transaction  GetRLTemplatesNames");
                 throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.NoActiveTransactions);
             }
-            using (trans)
             {
                 DBDictionary namedObjectsDict = (DBDictionary)trans.GetObject(db.NamedObjectsDictionaryId, OpenMode.ForRead);
                 DBDictionary LevelSetTemplatesDict = new DBDictionary();
@@ -309,7 +307,6 @@ namespace RLmethod
                 Autodesk.AutoCAD.ApplicationServices.Application.ShowAlertDialog("No transaction  DeleteRLTemplates");
                 throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.NoActiveTransactions);
             }
-            using (trans)
             {
                 DBDictionary namedObjectsDict = (DBDictionary)trans.GetObject(db.NamedObjectsDictionaryId, OpenMode.ForRead);
                 DBDictionary LevelSetTemplatesDict = new DBDictionary();
@@ -345,7 +342,6 @@ namespace RLmethod
                 Autodesk.AutoCAD.ApplicationServices.Application.ShowAlertDialog("No transaction  RenameRLTemplate");
                 throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.NoActiveTransactions);
             }
-            using (trans)
             {
 
                 DBDictionary namedObjectsDict = (DBDictionary)trans.GetObject(db.NamedObjectsDictionaryId, OpenMode.ForRead);

@@ -27,7 +27,6 @@ namespace RLmethod
             int id = -1;
             try
             {
-                using (acTrans)
                 {
                     if (symbolReference.ExtensionDictionary != ObjectId.Null)
                     {
@@ -60,7 +59,6 @@ namespace RLmethod
             List<int> ids = new List<int> { 0 };
             try
             {
-                using (acTrans)
                 {
                     BlockTableRecord acBlkTblRec = (BlockTableRecord)acTrans.GetObject(bref.BlockTableRecord, OpenMode.ForWrite);
                     foreach (ObjectId id in acBlkTblRec)
@@ -96,7 +94,6 @@ namespace RLmethod
             }
             try
             {
-                using (acTrans)
                 {
                     BlockTableRecord acBlkTblRec = (BlockTableRecord)acTrans.GetObject(bref.BlockTableRecord, OpenMode.ForRead);
                     foreach (ObjectId id in acBlkTblRec)
@@ -132,7 +129,6 @@ namespace RLmethod
             }
             try
             {
-                using (acTrans)
                 {
                     BlockTableRecord acBlkTblRec = (BlockTableRecord)acTrans.GetObject(bref.BlockTableRecord, OpenMode.ForRead);
                     foreach (ObjectId id in acBlkTblRec)
@@ -204,7 +200,7 @@ namespace RLmethod
 
             try
             {
-                using (acTrans)
+                using (whatTransaction == TransactionType.OpenCloseTransaction ? acTrans : null)
                 {
                     BlockTableRecord btrec = (BlockTableRecord)acTrans.GetObject(bref.BlockTableRecord,
                                          OpenMode.ForRead);
@@ -452,7 +448,6 @@ namespace RLmethod
 
             try
             {
-                using (acTrans)
                 {
                     BlockTableRecord btr = (BlockTableRecord)acTrans.GetObject(bref.BlockTableRecord, OpenMode.ForRead);
                     foreach (ObjectId id in btr)
@@ -528,7 +523,6 @@ namespace RLmethod
 
             try
             {
-                using (acTrans)
                 {
                     if (symbolRef.ExtensionDictionary != ObjectId.Null)
                     {

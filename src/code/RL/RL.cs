@@ -32,7 +32,6 @@ namespace RLmethod
                     throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.NoTransactionRunning);
                 }
 
-                using (trans)
                 {
                     // Open block table (for writing) where we look for the necessary block.
                     BlockTable bt = (BlockTable)trans.GetObject(db.BlockTableId, OpenMode.ForWrite);
@@ -122,7 +121,6 @@ namespace RLmethod
             }
             try
             {
-                using (trans)
                 {
                     // Create a Xrecord.
                     Xrecord xRecord = new Xrecord();
@@ -206,7 +204,6 @@ namespace RLmethod
             }
             try
             {
-                using (trans)
                 {
                     // Create a Xrecord.
                     Xrecord xRecord = new Xrecord();

@@ -33,7 +33,6 @@ namespace RLmethod
             }
             try
             {
-                using (tr)
                 {
                     BlockTableRecord btr = (BlockTableRecord)tr.GetObject(bref.BlockTableRecord, OpenMode.ForRead);
                     foreach (ObjectId id in btr)
@@ -87,7 +86,6 @@ namespace RLmethod
             }
             try
             {
-                using (tr)
                 {
                     BlockTableRecord btr = (BlockTableRecord)tr.GetObject(bref.BlockTableRecord, OpenMode.ForRead);
                     Line rLLine = null;
@@ -247,7 +245,6 @@ namespace RLmethod
             }
             try
             {
-                using (tr)
                 {
                     ObjectId ownerBlockId = _line.BlockId;
                     BlockTableRecord ownerBlockTableRecord = (BlockTableRecord)tr.GetObject(ownerBlockId, OpenMode.ForRead, false);
@@ -298,7 +295,6 @@ namespace RLmethod
             }
             try
             {
-                using (tr)
                 {
                     ObjectId ownerBlockId = _polyline.BlockId;
                     BlockTableRecord ownerBlockTableRecord = (BlockTableRecord)tr.GetObject(ownerBlockId, OpenMode.ForRead, false);
@@ -349,7 +345,6 @@ namespace RLmethod
             }
             try
             {
-                using (tr)
                 {
                     ObjectId ownerBlockId = mText.BlockId;
                     BlockTableRecord ownerBlockTableRecord = (BlockTableRecord)tr.GetObject(ownerBlockId, OpenMode.ForRead, false);
@@ -444,7 +439,6 @@ namespace RLmethod
             }
             try
             {
-                using (tr)
                 {
                     ObjectId ownerBlockId = symbolReference.BlockId;
                     BlockTableRecord ownerBlockTableRecord = (BlockTableRecord)tr.GetObject(ownerBlockId, OpenMode.ForRead, false);
@@ -495,7 +489,6 @@ namespace RLmethod
             int id = -1;
             try
             {
-                using (tr)
                 {
                     if (_line.ExtensionDictionary != ObjectId.Null)
                     {
@@ -535,7 +528,6 @@ namespace RLmethod
             int id = -1;
             try
             {
-                using (tr)
                 {
                     if (_polyline.ExtensionDictionary != ObjectId.Null)
                     {
@@ -575,7 +567,6 @@ namespace RLmethod
             int id = -1;
             try
             {
-                using (tr)
                 {
                     if (mText.ExtensionDictionary != ObjectId.Null)
                     {
