@@ -438,24 +438,23 @@ namespace RLmethod
 			path = new FullSubentityPath(ids, subId);
 			bref.Highlight(path, false);
 
-			ids = new ObjectId[2] {
-				bref.Id,
-				rlSymbol.Id
-			};
-			path = new FullSubentityPath(ids, subId);
-			bref.Highlight(path, false);
+			if (rlSymbol != null) {
+				ids = new ObjectId[2] {
+					bref.Id,
+					rlSymbol.Id
+				};
+				path = new FullSubentityPath(ids, subId);
+				bref.Highlight(path, false);
+			}
 
-			ids = new ObjectId[2] {
-				bref.Id,
-				rlLeader.Id
-			};
-			path = new FullSubentityPath(ids, subId);
-			bref.Highlight(path, false);
-
-			rlLine.Dispose();
-			rlText.Dispose();
-			rlSymbol.Dispose();
-			rlLeader.Dispose();
+			if (rlLeader != null) {
+				ids = new ObjectId[2] {
+					bref.Id,
+					rlLeader.Id
+				};
+				path = new FullSubentityPath(ids, subId);
+				bref.Highlight(path, false);
+			}
 		}
 
 		public static RLsettings.RLUnitComponents GetRLUnitComponents(int RLUnitId, BlockReference bref)

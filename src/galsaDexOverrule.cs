@@ -42,10 +42,9 @@ namespace TTFTextOverrule
                         }
                     }
                 }
-                Mlname.Dispose();
                 return retVal;
             }
-            catch { Mlname.Dispose(); return false; }
+            catch { return false; }
         } // returns true only for a specific TTF Text
     }
 
@@ -152,10 +151,9 @@ namespace TTFTextOverrule
                         }
                     }
                 }
-                Mlname.Dispose();
                 return retVal;
             }
-            catch { Mlname.Dispose(); return false; }
+            catch { return false; }
         } // returns true only for a specific TTF Text
     }
 }

@@ -51,6 +51,7 @@ namespace RLmethod
             }
             catch
             {
+                throw;
             }
         }
 
@@ -294,6 +295,7 @@ namespace RLmethod
             }
             catch
             {
+                throw;
             }
         }
 
@@ -504,6 +506,7 @@ namespace RLmethod
             }
             catch
             { 
+                throw;
             }
 
         }
@@ -625,7 +628,6 @@ namespace RLmethod
                 }
 
                 workingDb.Dimzin = originalDigitGroupingsValue;
-                workingDb.Dispose();
 
                 tempStr = (@"\A0;" + tempStr);
                 return tempStr;
@@ -633,7 +635,6 @@ namespace RLmethod
             catch
             {
                 workingDb.Dimzin = originalDigitGroupingsValue;
-                workingDb.Dispose();
 
                 return "0";
 

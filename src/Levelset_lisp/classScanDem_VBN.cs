@@ -23,7 +23,6 @@ namespace telriBex
                 Scale3d strechFactor = new Scale3d(1.0, 1.0, 1.0);
 
                 refLeven.ScaleFactors = strechFactor;
-                refLeven.Dispose();
             }
         }
 
@@ -50,11 +49,9 @@ namespace telriBex
             }
             catch
             {
-                refBlock.Dispose();
                 return false;
             }
 
-            refBlock.Dispose();
             return isRLUnit_OCTRX;
         }
     } 

@@ -310,7 +310,6 @@ public class RL_SettingsPreview
 
 
             db.Dimzin = dimZin;
-            db.Dispose();
             //added to force single line formating in MText
             strLevelValue = "\\A0;" + strLevelValue;
             return strLevelValue;
@@ -320,7 +319,6 @@ public class RL_SettingsPreview
         catch
         {
             db.Dimzin = dimZin;
-            db.Dispose();
             return "0";
         }
 

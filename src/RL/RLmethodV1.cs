@@ -2487,7 +2487,7 @@ namespace RLmethodV1
 
                         // create Extended Properties of block
                         
-
+                        btr.UpgradeOpen();
                         WrightXRecordToBTR(btr, rlProperties);
                     
 

@@ -392,14 +392,12 @@ namespace RLmethod
                             BlockReference br = (BlockReference)obj;
                             rlProperties.SymbolName = br.Name;
                             findSymbolName = true;
-                            br.Dispose();
                         }
                         else if (obj is MText)
                         {
                             MText mText = (MText)obj;
                             rlProperties.TextStyle = mText.TextStyleName;
                             findStyleName = true;
-                            mText.Dispose();
                         }
 
                         if (findSymbolName && findStyleName) { break; }
@@ -496,10 +494,6 @@ namespace RLmethod
                     }
                     var rlProperties = GetRLProperties(bref, TransactionType.TopTransaction);
                     overRideProperties = GetRLUnitOverride(_line, mText, symbolRef, _polyline, rlProperties);
-                    _line.Dispose();
-                    mText.Dispose();
-                    symbolRef.Dispose();
-                    _polyline.Dispose();
                 }
                 return overRideProperties;
             }
@@ -575,7 +569,8 @@ namespace RLmethod
 
                             rlUo.IsSymbolHorizMirred = (symbolRef.ScaleFactors.X > 0) ? (false) : (true);
                             rlUo.IsSymbolVerticMirred = (symbolRef.ScaleFactors.Y > 0) ? (false) : (true);
-                            rlUo.LeaderLength = (_polyline.GetPoint2dAt(2).X - _polyline.GetPoint2dAt(1).X) / rlUo.LastScaleUse;
+                            if (_polyline != null)
+                            { rlUo.LeaderLength = (_polyline.GetPoint2dAt(2).X - _polyline.GetPoint2dAt(1).X) / rlUo.LastScaleUse; }
 
                             // values that have no override are replaced with values derived from
                             // RL opearting settings

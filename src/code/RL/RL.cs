@@ -185,6 +185,7 @@ namespace RLmethod
             }
             catch
             {
+                throw;
             }
         }
 
@@ -237,6 +238,7 @@ namespace RLmethod
             }
             catch
             {
+                throw;
             }
         }
     }

@@ -62,7 +62,6 @@ namespace telriBex
                                 undoHadRL = true;
                             }
                         }
-                        entity.Dispose();
                     }
 
 
@@ -340,7 +339,6 @@ namespace telriBex
                 {
                 }
             }
-            blockRef_chosen.Dispose();
 
 
         }
@@ -432,7 +430,6 @@ namespace telriBex
 
                             }
                         }
-                        blockRef_.Dispose();
 
                     }
 
@@ -493,17 +490,14 @@ namespace telriBex
 
                     if (isRL)
                     {
-                        blockRef_.Dispose();
                         return true;
                     }
                 }
                 catch
                 {
-                    blockRef_.Dispose();
                     return false;
                 }
             }
-            blockRef_.Dispose();
 
             return false;
         }

@@ -57,7 +57,7 @@ namespace RLmethod
             }
             catch
             {
-                return idAndLineEndDrawingCoords;
+                throw;
             }
         }
 
@@ -214,7 +214,7 @@ namespace RLmethod
             }
             catch
             {
-
+                throw;
             }
         }
 

@@ -697,6 +697,7 @@ namespace RelativeLevel
                     return;
                 }
                 acID = prEntRes.ObjectId;
+                RLContextMenu.InitializationItems.firstPoint = prEntRes.PickedPoint.TransformBy(acDocEd.CurrentUserCoordinateSystem);
             }
             #endregion
 
@@ -838,6 +839,7 @@ namespace RelativeLevel
                     return;
                 }
                 acID = prEntRes.ObjectId;
+                RLContextMenu.InitializationItems.firstPoint = prEntRes.PickedPoint.TransformBy(acDocEd.CurrentUserCoordinateSystem);
             }
             #endregion
 
@@ -962,6 +964,7 @@ namespace RelativeLevel
                     return;
                 }
                 acID = prEntRes.ObjectId;
+                RLContextMenu.InitializationItems.firstPoint = prEntRes.PickedPoint.TransformBy(acDocEd.CurrentUserCoordinateSystem);
             }
             #endregion
 
@@ -1250,7 +1253,11 @@ namespace RelativeLevel
                 prEntRes = acDocEd.GetEntity(prEntOpt);
                 if (prEntRes.Status == PromptStatus.Cancel)
                 {
-                    acBlkRef.Unhighlight();
+                    using (Transaction tr = acCurDb.TransactionManager.StartTransaction())
+                    {
+                        ((BlockReference)tr.GetObject(acBlkRef.ObjectId, OpenMode.ForRead)).Unhighlight();
+                        tr.Commit();
+                    }
                     return;
                 }
                 acID = prEntRes.ObjectId;
@@ -1344,6 +1351,7 @@ namespace RelativeLevel
                     return;
                 }
                 acID = prEntRes.ObjectId;
+                RLContextMenu.InitializationItems.firstPoint = prEntRes.PickedPoint.TransformBy(acDocEd.CurrentUserCoordinateSystem);
             }
             #endregion
 
@@ -1483,6 +1491,7 @@ namespace RelativeLevel
                     return;
                 }
                 acID = prEntRes.ObjectId;
+                RLContextMenu.InitializationItems.firstPoint = prEntRes.PickedPoint.TransformBy(acDocEd.CurrentUserCoordinateSystem);
             }
             #endregion
 
@@ -1595,6 +1604,7 @@ namespace RelativeLevel
                     return;
                 }
                 acID = prEntRes.ObjectId;
+                RLContextMenu.InitializationItems.firstPoint = prEntRes.PickedPoint.TransformBy(acDocEd.CurrentUserCoordinateSystem);
             }
             #endregion
 
@@ -2332,6 +2342,7 @@ namespace RelativeLevel
                     return;
                 }
                 acID = prEntRes.ObjectId;
+                RLContextMenu.InitializationItems.firstPoint = prEntRes.PickedPoint.TransformBy(acDocEd.CurrentUserCoordinateSystem);
             }
             #endregion
             
