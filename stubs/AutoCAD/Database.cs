@@ -243,7 +243,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal OpenCloseTransaction(TransactionManager manager) : base(manager) { }
     }
 
-    /// <summary>TopTransaction as the plug-in gets it: the innermost transaction; disposing it aborts that transaction, as AutoCAD does.</summary>
+    /// <summary>TopTransaction as the plug-in gets it: the innermost transaction, whose Dispose does not end it.</summary>
     internal sealed class TopTransactionView : Transaction
     {
         private readonly Transaction inner;
@@ -252,7 +252,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             inner.GetObject(id, mode, openErased, forceOpenOnLockedLayer);
         public override void Commit() => inner.Commit();
         public override void Abort() => inner.Abort();
-        protected override void DisposeCore() { inner.Dispose(); }
+        protected override void DisposeCore() { }
     }
 
     public class TransactionManager
